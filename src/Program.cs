@@ -87,6 +87,7 @@ namespace FSEAT
                     }
                 }
             }
+            GC.KeepAlive(SingleInstanceMutex); // ** hold the single-instance mutex until the program ends **
         }
 
         // R12 Installation style reading Dentrix Version from ini files.
